@@ -1,0 +1,10 @@
+using Zalmetix.RTP.Native;
+using System;
+namespace Zalmetix.RTP.Native
+{
+
+  /// <summary>
+  /// Delegate to notify the owner to close a specific connection.
+  /// </summary>
+  public delegate void CloseConnectionDelegate(IConnectionToken token);
+}

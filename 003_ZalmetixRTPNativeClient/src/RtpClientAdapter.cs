@@ -1,0 +1,201 @@
+using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Zalmetix.RTP.Native.Client
+{
+    /// <summary>
+    /// Per-connection receive state passed as the async state, since the callbacks are static.
+    /// </summary>
+    public class StateObject
+    {
+        // Client socket.
+        public Socket workSocket = null;
+        // Size of receive buffer.
+        public const int BufferSize = 1500;
+        // Receive buffer.
+        public byte[] buffer = new byte[BufferSize];
+        // Received data length
+        public int count;
+        public IConnectionHandler handler;
+        public IConnectionToken token;
+    }
+
+    public class RtpClientAdapter
+    {
+        public RtpClientAdapter(IConnectionHandler genericHandler)
+        {
+            this.genericHandler = genericHandler;
+            this.genericHandler.OnSendBuffer += genericHandler_OnSendBuffer;
+            genericHandler.OnCloseConnection += GenericHandler_OnCloseConnection;
+            this.state = new StateObject();
+            this.state.handler = genericHandler;
+        }
+
+        private IConnectionHandler genericHandler = null;
+        private Socket clientSocket = null;
+        private IPEndPoint clientEndPoint=null;
+        private IConnectionToken clientToken = null;
+        private StateObject state = null;
+
+
+
+        public void Connect(IPEndPoint endPoint, int timeoutMs)
+        {
+            connectDone.Reset();
+            clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            clientSocket.BeginConnect(endPoint, new AsyncCallback(ConnectCallback), clientSocket);
+            // If EndConnect throws, the callback only traces and never sets the event, so a
+            // refused connection surfaces here as a timeout after timeoutMs.
+            if (!connectDone.WaitOne(timeoutMs))
+            {
+                throw new Exception("Timeout waiting for connection");
+            }
+
+            clientToken = new RtpClientToken(this.clientSocket);
+            state.token = this.clientToken;
+            state.workSocket = this.clientSocket;
+            genericHandler.ConnectionOpened(clientToken);
+
+            // The receive is posted only after ConnectionOpened returns, so the handler has its
+            // token before any ReceiveBuffer call arrives on it.
+            clientSocket.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+
+        }
+
+        public void Disconnect()
+        {
+            clientSocket.Shutdown(SocketShutdown.Both);
+            clientSocket.Disconnect(false);
+            this.genericHandler.ConnectionClosed(clientToken);
+        }
+        /// <summary>
+        /// Static, so it is shared by every adapter; concurrent Connect calls on different
+        /// instances can reset or release each other's wait.
+        /// </summary>
+        private static ManualResetEvent connectDone = new ManualResetEvent(false);
+
+        private class RtpClientToken : IConnectionToken
+        {
+            public RtpClientToken(Socket socket)
+            {
+                Connection = socket;
+            }
+            public int SessionId
+            {
+                // Always zero; one adapter carries a single session.
+                get { return 0; }
+            }
+
+            public Socket Connection
+            {
+                get;
+                set;
+            }
+
+            public object PendingFrame
+            {
+                get;
+                set;
+            }
+        }
+        private static void ConnectCallback(IAsyncResult ar)
+        {
+            try
+            {
+                // Retrieve the socket from the state object.
+                Socket client = (Socket)ar.AsyncState;
+                // Complete the connection.
+                client.EndConnect(ar);
+                // Signal that the connection has been made.
+                connectDone.Set();
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine(e.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Errors are traced instead of rethrown so a failed disconnect does not propagate into the
+        /// handler that raised the event.
+        /// </summary>
+        private void GenericHandler_OnCloseConnection(IConnectionToken token)
+        {
+            try
+            {
+                this.Disconnect();
+            }
+            catch (Exception e)
+            {
+                System.Diagnostics.Trace.WriteLine(e.ToString());
+            }
+        }
+
+        private void genericHandler_OnSendBuffer(IConnectionToken token, byte[] buffer, int offset, long len)
+        {
+            try
+            {
+                (token as RtpClientToken).Connection.Send(buffer, offset, (int)len, SocketFlags.None);
+            }
+            catch (Exception e)
+            {
+                System.Diagnostics.Trace.WriteLine(e.ToString());
+            }
+        }
+        private static void ReceiveCallback(IAsyncResult ar)
+        {
+            // Retrieve the state object and the client socket 
+            // from the asynchronous state object.
+            StateObject state = (StateObject)ar.AsyncState;
+            Socket client = state.workSocket;
+            try
+            {
+                // Read data from the remote device.
+                state.count = client.EndReceive(ar);
+                // A zero-byte read means the peer finished sending; the connection is closed
+                // rather than re-armed.
+                if (state.count > 0)
+                {
+                    // The same buffer is reused for the next receive, so the handler must copy
+                    // whatever it keeps before returning.
+                    state.handler.ReceiveBuffer(state.token, state.buffer, 0, state.count);
+                }
+                else
+                {
+                    // The remote side closed the connection.
+                    client.Shutdown(SocketShutdown.Both);
+                    client.Disconnect(false);
+                    state.handler.ConnectionClosed(state.token);
+                    return;
+                }
+
+                // Re-arming only after the handler returns keeps callbacks for one connection
+                // sequential and in stream order.
+                client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), state);
+            }
+            catch (Exception ex)
+            {
+
+                // Closing can itself throw on an already-broken socket; the inner catch keeps that
+                // from escaping the callback thread.
+                try
+                {
+                    client.Shutdown(SocketShutdown.Both);
+                    client.Disconnect(false);
+                    state.handler.ConnectionClosed(state.token);
+                    System.Diagnostics.Trace.WriteLine(ex.ToString());
+
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+        }
+
+    }
+
+}

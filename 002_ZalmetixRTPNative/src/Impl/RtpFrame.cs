@@ -60,7 +60,7 @@ namespace Zalmetix.RTP.Native.Impl
         /// <exception cref="OperationProtocolException">When no definition of 
         /// <CODE>msgName</CODE> exists.
         /// </exception>
-        public RtpFrame(IMsgFormatLoader msgFormatLoader, string msgName, byte sequenceNum, Object[] fieldValues)
+        public RtpFrame(IMsgFormatLoader msgFormatLoader, string msgName, byte sequenceNum, params Object[] fieldValues)
         {
             this.msgFormatLoader = msgFormatLoader;
             MsgDefinition msgFormat = msgFormatLoader.GetMsgDefinitionForMsgName(msgName);

@@ -5,7 +5,6 @@ using System.Timers;
 
 using Zalmetix.RTP.Native;
 using Zalmetix.RTP.Native.Msg;
-using Zalmetix.RTP.Native.Tlp;
 using System.Collections.Generic;
 
 namespace Zalmetix.RTP.Native.Impl{

@@ -1,7 +1,7 @@
 namespace Zalmetix.RTP.Native.Msg
 {
 /// <summary>
-/// The kind of message a definition describes: a plain message, a command or an event.
+/// The kind of message a definition describes: a plain message, a command, an event or a table.
 /// </summary>
 public enum MsgType
 {
@@ -9,6 +9,8 @@ public enum MsgType
   
   COMMAND,
   
-  EVENT
+  EVENT,
+  
+  TABLE
 }
 }

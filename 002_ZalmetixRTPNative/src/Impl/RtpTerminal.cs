@@ -444,8 +444,7 @@ namespace Zalmetix.RTP.Native.Impl
 			BufferInfo info  = new BufferInfo ();
 			info.AmountBuffered  = resFrame.GetBodyField<uint>("AMOUNT_BUFFERED-FLD");
 			info.AmountFailed  = resFrame.GetBodyField<uint>("AMOUNT_FAILED-FLD");
-			// This field name has no -FLD suffix, unlike its siblings.
-			info.AmountSucceeded  = resFrame.GetBodyField<uint>("AMOUNT_SUCCEEDED");
+			info.AmountSucceeded  = resFrame.GetBodyField<uint>("AMOUNT_SUCCEEDED-FLD");
 			info.NumberBuffered  = resFrame.GetBodyField<uint>("NUMBER_BUFFERED-FLD");
 			info.NumberFailed  = resFrame.GetBodyField<uint>("NUMBER_FAILED-FLD");
 			info.NumberSucceeded  = resFrame.GetBodyField<uint>("NUMBER_SUCCEEDED-FLD");
@@ -964,8 +963,8 @@ namespace Zalmetix.RTP.Native.Impl
 
 		/// <summary>
 		/// Reads in 4000-byte chunks, advancing the offset by the requested size rather than by the
-		/// bytes received, until the result is not PARTIAL. The returned stream is left positioned
-		/// at its end.
+		/// bytes received, until the result is not PARTIAL. The returned stream is positioned at its
+		/// start.
 		/// </summary>
 		public System.IO.Stream FsReadFile( string name )
 		{
@@ -1007,6 +1006,7 @@ namespace Zalmetix.RTP.Native.Impl
 				RtpFrame resFrame = sendFrame(frame, 60000);
 				checkResultMsg(resFrame);
 			}						
+			stream.Position = 0;
 			return stream;
 		}
 

@@ -1,22 +1,60 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 using Zalmetix.RTP.Native;
+using Zalmetix.RTP.Native.Client;
 using static EnterpriseApplications.Tests.TerminalConnection;
 
 namespace EnterpriseApplications.Tests
 {
     /// <summary>
-    /// The rules the terminal jobs rest on: failing replies, missing replies and frames that do
-    /// not fit.
+    /// The rules the terminal jobs rest on: failing connects, failing replies, missing replies and
+    /// frames that do not fit.
     /// </summary>
     public class RtpTerminalRuleTests
     {
         [Fact]
-        public void FailingResultCodeGivesTerminalExceptionAndNoReplyGivesTimeout()
+        public void RefusedConnectFailsAtOnceAndAnotherAdaptersConnectLeavesAPendingOneWaiting()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var endPoint = (IPEndPoint)listener.LocalEndpoint;
+            listener.Stop();
+            DateTime start = DateTime.UtcNow;
+            var refused = Assert.Throws<Exception>(() => new RtpClientAdapter(new RtpTerminalPool()).Connect(endPoint, 5000));
+            Assert.IsType<SocketException>(refused.InnerException);
+            Assert.InRange((DateTime.UtcNow - start).TotalSeconds, 0, 1);
+
+            // A listener that accepts nothing answers no more connects once its backlog is full.
+            var fillers = new List<Socket>();
+            using (var full = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                full.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                full.Listen(0);
+                do
+                    fillers.Add(new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp));
+                while (fillers.Last().BeginConnect(full.LocalEndPoint, null, null).AsyncWaitHandle.WaitOne(300));
+
+                var pending = Task.Factory.StartNew(() => Record.Exception(() =>
+                    new RtpClientAdapter(new RtpTerminalPool()).Connect((IPEndPoint)full.LocalEndPoint, 2000)), TaskCreationOptions.LongRunning);
+                Thread.Sleep(300);
+                using (new TerminalConnection())
+                    Assert.True(pending.Wait(5000));
+                Assert.Equal("Timeout waiting for connection", pending.Result?.Message);
+                fillers.ForEach(filler => filler.Close());
+            }
+        }
+
+        [Fact]
+        public void FailingResultCodeGivesTerminalExceptionNoReplyGivesTimeoutAndAClosedConnectionFailsAtOnce()
         {
             using (var c = new TerminalConnection())
             {
@@ -25,11 +63,22 @@ namespace EnterpriseApplications.Tests
                 Assert.Equal("Terminal Msg : NFC Card invalid", failed.Message);
                 Assert.Equal(14, failed.ResultCode);
 
-                c.StandIn.Handle("close");
-                Assert.Equal(ConnectEventType.Disconnect, Next(c.ConnectionEvents));
+                c.StandIn.Handle("skip ECHO-MSG");
                 DateTime start = DateTime.UtcNow;
                 Assert.Throws<OperationTimeoutException>(() => c.Terminal.Echo(new byte[] { 1 }));
                 Assert.InRange((DateTime.UtcNow - start).TotalSeconds, 0.9, 5);
+
+                // The 256th command after the unanswered one reuses its sequence number.
+                for (int i = 0; i < 256; i++)
+                    Assert.Equal(new[] { (byte)i }, c.Terminal.Echo(new[] { (byte)i }));
+
+                c.StandIn.Handle("close");
+                Assert.Equal(ConnectEventType.Disconnect, Next(c.ConnectionEvents));
+                start = DateTime.UtcNow;
+                Exception sendFailure = Record.Exception(() => c.Terminal.Echo(new byte[] { 1 }));
+                Assert.NotNull(sendFailure);
+                Assert.IsNotType<OperationTimeoutException>(sendFailure);
+                Assert.InRange((DateTime.UtcNow - start).TotalSeconds, 0, 0.5);
             }
         }
 

@@ -39,6 +39,11 @@ namespace EnterpriseApplications.Tests
                 Assert.Null(c.Pool.GetTerminal("SN4712"));
                 Assert.Empty(c.StandIn.Received);
             }
+            using (var c = new TerminalConnection("SN4713"))
+            {
+                c.StandIn.Handle("reset");
+                Assert.Equal(ConnectEventType.Disconnect, Next(c.ConnectionEvents));
+            }
         }
 
         [Fact]

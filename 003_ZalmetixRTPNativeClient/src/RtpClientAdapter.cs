@@ -45,13 +45,20 @@ namespace Zalmetix.RTP.Native.Client
         public void Connect(IPEndPoint endPoint, int timeoutMs)
         {
             connectDone.Reset();
+            connectError = null;
             clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             clientSocket.BeginConnect(endPoint, new AsyncCallback(ConnectCallback), clientSocket);
-            // If EndConnect throws, the callback only traces and never sets the event, so a
-            // refused connection surfaces here as a timeout after timeoutMs.
+            // If EndConnect throws, the callback keeps the error and sets the event, so a refused
+            // connection surfaces here at once with its own message.
             if (!connectDone.WaitOne(timeoutMs))
             {
+                clientSocket.Close();
                 throw new Exception("Timeout waiting for connection");
+            }
+            if (connectError != null)
+            {
+                clientSocket.Close();
+                throw new Exception("Connection failed: " + connectError.Message, connectError);
             }
 
             clientToken = new RtpClientToken(this.clientSocket);
@@ -69,13 +76,15 @@ namespace Zalmetix.RTP.Native.Client
         {
             clientSocket.Shutdown(SocketShutdown.Both);
             clientSocket.Disconnect(false);
+            clientSocket.Close();
             this.genericHandler.ConnectionClosed(clientToken);
         }
         /// <summary>
-        /// Static, so it is shared by every adapter; concurrent Connect calls on different
-        /// instances can reset or release each other's wait.
+        /// One per adapter, so concurrent Connect calls on different instances do not reset or
+        /// release each other's wait.
         /// </summary>
-        private static ManualResetEvent connectDone = new ManualResetEvent(false);
+        private readonly ManualResetEvent connectDone = new ManualResetEvent(false);
+        private Exception connectError = null;
 
         private class RtpClientToken : IConnectionToken
         {
@@ -101,7 +110,7 @@ namespace Zalmetix.RTP.Native.Client
                 set;
             }
         }
-        private static void ConnectCallback(IAsyncResult ar)
+        private void ConnectCallback(IAsyncResult ar)
         {
             try
             {
@@ -115,6 +124,8 @@ namespace Zalmetix.RTP.Native.Client
             catch (Exception e)
             {
                 Trace.WriteLine(e.ToString());
+                connectError = e;
+                connectDone.Set();
             }
         }
 
@@ -143,6 +154,7 @@ namespace Zalmetix.RTP.Native.Client
             catch (Exception e)
             {
                 System.Diagnostics.Trace.WriteLine(e.ToString());
+                throw;
             }
         }
         private static void ReceiveCallback(IAsyncResult ar)
@@ -168,6 +180,7 @@ namespace Zalmetix.RTP.Native.Client
                     // The remote side closed the connection.
                     client.Shutdown(SocketShutdown.Both);
                     client.Disconnect(false);
+                    client.Close();
                     state.handler.ConnectionClosed(state.token);
                     return;
                 }
@@ -179,18 +192,21 @@ namespace Zalmetix.RTP.Native.Client
             catch (Exception ex)
             {
 
-                // Closing can itself throw on an already-broken socket; the inner catch keeps that
-                // from escaping the callback thread.
+                // Shutting down can itself throw on an already-broken socket, e.g. after a reset;
+                // the inner catch then closes it and tells the handler.
                 try
                 {
                     client.Shutdown(SocketShutdown.Both);
                     client.Disconnect(false);
+                    client.Close();
                     state.handler.ConnectionClosed(state.token);
                     System.Diagnostics.Trace.WriteLine(ex.ToString());
 
                 }
                 catch (Exception)
                 {
+                    client.Close();
+                    state.handler.ConnectionClosed(state.token);
                 }
             }
 

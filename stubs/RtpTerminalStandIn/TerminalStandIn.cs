@@ -58,14 +58,21 @@ namespace RtpTerminalStandIn
 
         /// <summary>
         /// Takes one line: "NAME-MSG v1 v2 …" queues the next answer to that command,
-        /// "NAME-EVT v1 v2 …" sends that event now, "close" closes the connection.
+        /// "skip NAME-MSG" queues no answer for it, "NAME-EVT v1 v2 …" sends that event now,
+        /// "close" closes the connection, "reset" resets it.
         /// </summary>
         public void Handle(string line)
         {
             line = line.Trim();
-            if (line == "close")
+            bool skip = line.StartsWith("skip ");
+            if (skip)
+                line = line.Substring("skip ".Length);
+            if (line == "close" || line == "reset")
             {
-                connection.Shutdown(SocketShutdown.Both);
+                if (line == "reset")
+                    connection.LingerState = new LingerOption(true, 0);
+                else
+                    connection.Shutdown(SocketShutdown.Both);
                 connection.Close();
                 return;
             }
@@ -74,7 +81,7 @@ namespace RtpTerminalStandIn
             MsgDefinition definition = loader.GetMsgDefinitionForMsgName(name);
             if (definition == null)
                 throw new ArgumentException("No message named " + name);
-            List<object> values = parseValues(definition, space < 0 ? "" : line.Substring(space + 1));
+            List<object> values = skip ? null : parseValues(definition, space < 0 ? "" : line.Substring(space + 1));
             if (definition.Type == MsgType.EVENT)
             {
                 send(new RtpFrame(loader, definition, 0, complete(definition, values, null)));
@@ -151,6 +158,8 @@ namespace RtpTerminalStandIn
                 if (answers.ContainsKey(name) && answers[name].Count > 0)
                     values = answers[name].Dequeue();
             }
+            if (values == null)
+                return;
             MsgDefinition reply = loader.GetMsgDefinitionForMsgName(name);
             send(new RtpFrame(loader, reply, sequenceNumber, complete(reply, values, commandFields)));
         }

@@ -183,6 +183,8 @@ namespace Zalmetix.RTP.Native.Impl
 
             if (Header != null)
             {
+                if (RtpFrameHeader.BaseSize + rtpFrameHeader.Length > frameBytes.Length)
+                    throw new OperationProtocolException("Frame length " + rtpFrameHeader.Length + " does not fit the frame buffer");
                 if (frameBytesWritePos < RtpFrameHeader.BaseSize + rtpFrameHeader.Length)
                     frameBytesWritePos += stream.Read(frameBytes, frameBytesWritePos, RtpFrameHeader.BaseSize + rtpFrameHeader.Length - frameBytesWritePos);
 
@@ -300,11 +302,13 @@ namespace Zalmetix.RTP.Native.Impl
                 if (keyID >= Keys.Length)
                     throw new OperationProtocolException("No key in active key store with id " + keyID);
 
-                var encrypt = Aes.Create().CreateDecryptor(Keys[keyID], IV);
-                var csStream = new CryptoStream(new MemoryStream(frameBuffer, offset + RtpFrameHeader.BaseSize, length - RtpFrameHeader.BaseSize), encrypt, CryptoStreamMode.Read);
-
                 var decStream = new byte[length];
-                var bw = csStream.Read(decStream, 0, length);
+                var bw = 0;
+                using (var aes = Aes.Create())
+                using (var encrypt = aes.CreateDecryptor(Keys[keyID], IV))
+                using (var csStream = new CryptoStream(new MemoryStream(frameBuffer, offset + RtpFrameHeader.BaseSize, length - RtpFrameHeader.BaseSize), encrypt, CryptoStreamMode.Read))
+                    for (int n; (n = csStream.Read(decStream, bw, length - bw)) > 0; )
+                        bw += n;
                 retArr = new byte[RtpFrameHeader.BaseSize + bw];
                 Buffer.BlockCopy(frameBuffer, offset, retArr, 0, RtpFrameHeader.BaseSize);
                 Buffer.BlockCopy(decStream, 0, retArr, RtpFrameHeader.BaseSize, bw);

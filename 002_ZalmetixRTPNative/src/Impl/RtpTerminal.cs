@@ -25,10 +25,10 @@ namespace Zalmetix.RTP.Native.Impl
 		private readonly ConcurrentDictionary<int, RtpCompletionListener> delegateMap = new ConcurrentDictionary<int, RtpCompletionListener>();
 		
 		/// <summary>
-		/// Incremented with no lock, so two commands sent at once from different threads can get
-		/// the same number.
+		/// The last sequence number handed out; getNextSequenceNum increments it atomically, so
+		/// commands sent at once from different threads get different numbers.
 		/// </summary>
-		private byte nextSequenceNum = 0;
+		private int nextSequenceNum = -1;
 		private string serialNumber;
 		private bool bFWcancel = false;
 		private bool bCFGcancel = false;
@@ -57,7 +57,7 @@ namespace Zalmetix.RTP.Native.Impl
 		public void GetInitialSerialNumber()
 		{
 			byte cmd = 0;
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "VERSION-CMD", nextSequenceNum++, cmd);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "VERSION-CMD", getNextSequenceNum(), cmd);
 			
 			RtpCompletionListener listener = (t, rxFrame) => {
 				if(rxFrame.RtpHeader.Definition.Name.Equals("VERSION-MSG"))
@@ -80,7 +80,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public String GetVersion(byte opt = 0)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "VERSION-CMD", nextSequenceNum++, opt);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "VERSION-CMD", getNextSequenceNum(), opt);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<string>("VERSION-FLD");
@@ -88,7 +88,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public String GetStatus()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "STATUS-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "STATUS-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<string>("STATUS-FLD");
@@ -96,35 +96,35 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void SetDisplayMessage(Display display, String displayString)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET-MESSAGE-CMD", nextSequenceNum++, getOrdinalForDisplay(display), displayString);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET-MESSAGE-CMD", getNextSequenceNum(), getOrdinalForDisplay(display), displayString);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void SetDisplayMenu(Display display, MenuLayout menu)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SHOW-MENU-CMD", nextSequenceNum++, menu.AsArray());
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SHOW-MENU-CMD", getNextSequenceNum(), menu.AsArray());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void ClearDisplay(Display display)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "CLR-DISPLAY-CMD", nextSequenceNum++, getOrdinalForDisplay(display));
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "CLR-DISPLAY-CMD", getNextSequenceNum(), getOrdinalForDisplay(display));
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void EnableKeyEvents()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "KEY-EVENT-CMD", nextSequenceNum++, (byte)1);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "KEY-EVENT-CMD", getNextSequenceNum(), (byte)1);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void DisableKeyEvents()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "KEY-EVENT-CMD", nextSequenceNum++, (byte)0);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "KEY-EVENT-CMD", getNextSequenceNum(), (byte)0);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -142,7 +142,7 @@ namespace Zalmetix.RTP.Native.Impl
 				writer.Write(pattern.Duration);
 			}
 			
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "PLAY-BUZ-CMD", nextSequenceNum++, body.ToArray());
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "PLAY-BUZ-CMD", getNextSequenceNum(), body.ToArray());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -159,7 +159,7 @@ namespace Zalmetix.RTP.Native.Impl
 				writer.Write(pattern.Duration);
 			}
 			
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "PLAY-LED-CMD", nextSequenceNum++, body.ToArray());
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "PLAY-LED-CMD", getNextSequenceNum(), body.ToArray());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -167,7 +167,7 @@ namespace Zalmetix.RTP.Native.Impl
 		public void ScanCard(bool mifareMode, uint timeout)
 		{
 			// Mifare mode sends type 2, otherwise 0. The constant 1 and the timeout follow.
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SCAN-CARD-CMD", nextSequenceNum++, mifareMode ? (byte)2 :  
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SCAN-CARD-CMD", getNextSequenceNum(), mifareMode ? (byte)2 :  
 			                              (byte)0, (byte)1, timeout);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
@@ -175,14 +175,14 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void ScanCard(uint type, uint timeout)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SCAN-CARD-CMD", nextSequenceNum++, (byte)(type), (byte)1, timeout);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SCAN-CARD-CMD", getNextSequenceNum(), (byte)(type), (byte)1, timeout);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public byte[] ExchangePICCApdu(byte[] apdu)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EX-CARD-APDU-CMD", nextSequenceNum++, apdu);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EX-CARD-APDU-CMD", getNextSequenceNum(), apdu);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<byte[]>("APDU-FLD");
@@ -190,7 +190,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public NfcTypeACardInfo GetTypeACardInfo()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "CARD-INFO-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "CARD-INFO-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -225,7 +225,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public NfcTypeBCardInfo GetTypeBCardInfo()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "CARD-INFO-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "CARD-INFO-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -247,7 +247,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void CancelScan()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SCAN-CANCEL-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SCAN-CANCEL-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -265,14 +265,14 @@ namespace Zalmetix.RTP.Native.Impl
 			
 			// Each key entry is the sector id followed by exactly the first 6 key bytes. The flag
 			// byte is 1 for key A and 0 otherwise.
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET-MIFARE-KEYS-CMD", nextSequenceNum++, (byte)(isKeyA ? 0x01 : 0x00), body.ToArray());
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET-MIFARE-KEYS-CMD", getNextSequenceNum(), (byte)(isKeyA ? 0x01 : 0x00), body.ToArray());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public MifareBlockData[] ReadMifareBlocks(byte[] blockList)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "READ-MIFARE-CMD", nextSequenceNum++, blockList);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "READ-MIFARE-CMD", getNextSequenceNum(), blockList);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -310,14 +310,14 @@ namespace Zalmetix.RTP.Native.Impl
 				writer.Write(block.BlockData, 0, 16);
 			}
 			
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "WRITE-MIFARE-CMD", nextSequenceNum++, body.ToArray());
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "WRITE-MIFARE-CMD", getNextSequenceNum(), body.ToArray());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public String GetSettings(uint aid)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SETTINGS-GET-CMD", nextSequenceNum++, 0u, aid);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SETTINGS-GET-CMD", getNextSequenceNum(), 0u, aid);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<string>("SETTINGS-FLD");
@@ -325,14 +325,14 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void SetSettings(String xml)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SETTINGS-SET-CMD", nextSequenceNum++, xml);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SETTINGS-SET-CMD", getNextSequenceNum(), xml);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public uint GetDateTime()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-GET-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-GET-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<uint>("TIMESTAMP-FLD");
@@ -340,7 +340,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void SetDateTime(uint unixTimestamp)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-SET-CMD", nextSequenceNum++, unixTimestamp);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-SET-CMD", getNextSequenceNum(), unixTimestamp);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -348,14 +348,14 @@ namespace Zalmetix.RTP.Native.Impl
 		public void Restart()
 		{
 			// The first byte is sent as a fixed 0x55 alongside the mode byte 1.
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "RESTART-CMD", nextSequenceNum++, (byte)0x55, (byte)1);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "RESTART-CMD", getNextSequenceNum(), (byte)0x55, (byte)1);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public byte[] PowerOnSAM(uint samSlotId, SamSlotVoltage voltage)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SAM-POWER-ON-CMD", nextSequenceNum++,(byte)samSlotId, getOrdinalForSamVoltage(voltage));
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SAM-POWER-ON-CMD", getNextSequenceNum(),(byte)samSlotId, getOrdinalForSamVoltage(voltage));
 			
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
@@ -365,14 +365,14 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void PowerOffSAM(uint samSlotId)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SAM-POWER-OFF-CMD", nextSequenceNum++, (byte)samSlotId);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SAM-POWER-OFF-CMD", getNextSequenceNum(), (byte)samSlotId);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public byte[] ExchangeSAMApdu(uint samSlotId, byte[] apdu)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EX-SAM-APDU-CMD", nextSequenceNum++, (byte)samSlotId, apdu);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EX-SAM-APDU-CMD", getNextSequenceNum(), (byte)samSlotId, apdu);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<byte[]>("APDU-FLD");
@@ -380,7 +380,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public byte[] Echo(byte[] echoBytes)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "ECHO-CMD", nextSequenceNum++, echoBytes);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "ECHO-CMD", getNextSequenceNum(), echoBytes);
 			// Echo waits only 1 second, regardless of SyncTimeout.
 			RtpFrame resFrame = sendFrame(frame, 1000);
 			checkResultMsg(resFrame);
@@ -390,42 +390,42 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void CaptureFinger(byte purpose, int timeout)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FINGER-CAPTURE-CMD", nextSequenceNum++, purpose, (uint)timeout);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FINGER-CAPTURE-CMD", getNextSequenceNum(), purpose, (uint)timeout);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void CancelFinger()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FINGER-CANCEL-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FINGER-CANCEL-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void GetToken(uint timeout)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TOKEN-CMD", nextSequenceNum++, timeout);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TOKEN-CMD", getNextSequenceNum(), timeout);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void DoPayment(uint cents, uint timeout)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "PAYMENT-CMD", nextSequenceNum++, cents, timeout);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "PAYMENT-CMD", getNextSequenceNum(), cents, timeout);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}	
 		
 		public void GetBalance(uint timeout)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "BALANCE-CMD", nextSequenceNum++, timeout);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "BALANCE-CMD", getNextSequenceNum(), timeout);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void AbortPayment()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "PAYRESET-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "PAYRESET-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame,SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -437,7 +437,7 @@ namespace Zalmetix.RTP.Native.Impl
 			uint tstart = (uint)(start - new DateTime(1970,1,1)).TotalSeconds;
 			uint tend = (uint)(end - new DateTime(1970,1,1)).TotalSeconds;
 			
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "BUFFERINFO-CMD", nextSequenceNum++, tstart, tend);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "BUFFERINFO-CMD", getNextSequenceNum(), tstart, tend);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -453,7 +453,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public byte LastTransactionStatus()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TRXINFO-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TRXINFO-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<byte>("RESULT-FLD");
@@ -512,7 +512,7 @@ namespace Zalmetix.RTP.Native.Impl
 									block = lastChunkLengthCorrect;
 									lastBlock = true;
 								}
-								RtpFrame frame = new RtpFrame(msgFormatLoader, "FIRMWARE-BLOCK-CMD", nextSequenceNum++, total_sent, block);
+								RtpFrame frame = new RtpFrame(msgFormatLoader, "FIRMWARE-BLOCK-CMD", getNextSequenceNum(), total_sent, block);
 								RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 								checkResultMsg(resFrame);
 								
@@ -540,7 +540,7 @@ namespace Zalmetix.RTP.Native.Impl
 			if (!bFWcancel) 
 			{
 				handler.fireFirmwareProgressEvent(this, "Manifesting", 100);
-				RtpFrame frame = new RtpFrame(msgFormatLoader, "FIRMWARE-MANIFEST-CMD", nextSequenceNum++);
+				RtpFrame frame = new RtpFrame(msgFormatLoader, "FIRMWARE-MANIFEST-CMD", getNextSequenceNum());
 				// Manifesting can take much longer than a block, so it gets a fixed 120-second
 				// wait.
 				RtpFrame resFrame = sendFrame(frame, 120000);
@@ -592,7 +592,7 @@ namespace Zalmetix.RTP.Native.Impl
 					}
 					
 					
-					RtpFrame frame = new RtpFrame(msgFormatLoader, "CONFIG-BLOCK-CMD", nextSequenceNum++, index, total_sent, block);
+					RtpFrame frame = new RtpFrame(msgFormatLoader, "CONFIG-BLOCK-CMD", getNextSequenceNum(), index, total_sent, block);
 					RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 					checkResultMsg(resFrame);
 					
@@ -611,56 +611,56 @@ namespace Zalmetix.RTP.Native.Impl
 			}
 
 			handler.fireConfigProgressEvent(this, "Manifesting", 100);
-			RtpFrame frame2 = new RtpFrame(msgFormatLoader, "CONFIG-MANIFEST-CMD", nextSequenceNum++, index, total_size);
+			RtpFrame frame2 = new RtpFrame(msgFormatLoader, "CONFIG-MANIFEST-CMD", getNextSequenceNum(), index, total_size);
 			RtpFrame resFrame2 = sendFrame(frame2, 120000);
 			checkResultMsg(resFrame2);
 		}
 		
 		public void EmvTransaction(byte[] tlv)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-TRANSACTION-CMD", nextSequenceNum++, tlv);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-TRANSACTION-CMD", getNextSequenceNum(), tlv);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}	
 		
 		public void EmvDataInject(byte[] tlv)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-DATA-INJECT-CMD", nextSequenceNum++, tlv);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-DATA-INJECT-CMD", getNextSequenceNum(), tlv);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}	
 		
 		public void EmvIcrTransaction(byte[] tlv)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-ICR-TRANSACTION-CMD", nextSequenceNum++, tlv);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-ICR-TRANSACTION-CMD", getNextSequenceNum(), tlv);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void EmvIcrOnlineCmd(EmvIcrOnlineResult onlineResult, byte[] tlv)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-ICR-ONLINE-CMD", nextSequenceNum++, getOrdinalForIcrOnlineResult(onlineResult), tlv);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-ICR-ONLINE-CMD", getNextSequenceNum(), getOrdinalForIcrOnlineResult(onlineResult), tlv);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}	
 		
 		public void EmvDteTransaction(byte[] tlv)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-DTE-TRANSACTION-CMD", nextSequenceNum++, tlv);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-DTE-TRANSACTION-CMD", getNextSequenceNum(), tlv);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}	
 		
 		public void EmvCancel()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-CANCEL-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-CANCEL-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void EmvClearing(byte clearingType, byte[] clearingRecord, int timeoutMs = 60000)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-CLEARING-CMD", nextSequenceNum++, clearingType, clearingRecord);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-CLEARING-CMD", getNextSequenceNum(), clearingType, clearingRecord);
 			RtpFrame resFrame = sendFrame(frame, timeoutMs);
 			checkResultMsg(resFrame);
 		}
@@ -670,7 +670,7 @@ namespace Zalmetix.RTP.Native.Impl
 		/// </summary>
 		public byte[] EmvGetTornLog(byte option)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-TORNLOG-CMD", nextSequenceNum++, option);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-TORNLOG-CMD", getNextSequenceNum(), option);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			byte[] data;
@@ -687,14 +687,14 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void EmvBatch()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-BATCH-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EMV-BATCH-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public byte[] PvpReadFile(byte fileAddress, uint offset, uint length, int timeoutMs = 60000)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "PVP-READ-FILE-CMD", nextSequenceNum++, (uint)fileAddress, offset, length);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "PVP-READ-FILE-CMD", getNextSequenceNum(), (uint)fileAddress, offset, length);
 			RtpFrame resFrame = sendFrame(frame, timeoutMs);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<byte[]>("DATA");
@@ -706,7 +706,7 @@ namespace Zalmetix.RTP.Native.Impl
 			// the exception prevents the close.
 			if(pause)
 			{
-				RtpFrame frame = new RtpFrame(msgFormatLoader, "CLOUD-PAUSE-CMD", nextSequenceNum++);
+				RtpFrame frame = new RtpFrame(msgFormatLoader, "CLOUD-PAUSE-CMD", getNextSequenceNum());
 				RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 				checkResultMsg(resFrame);
 			}
@@ -717,21 +717,21 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void TestNFC (Antenna antenna)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TESTNFC-CMD", nextSequenceNum++, getOrdinalForAntenna(antenna));
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TESTNFC-CMD", getNextSequenceNum(), getOrdinalForAntenna(antenna));
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void SetLcdTest (Display display, byte pattern)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET-LCDTEST-CMD", nextSequenceNum++, getOrdinalForDisplay(display), pattern);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET-LCDTEST-CMD", getNextSequenceNum(), getOrdinalForDisplay(display), pattern);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public byte[] ReadEeprom(uint offset, uint length)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "READ-EEPROM-CMD", nextSequenceNum++, offset, length);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "READ-EEPROM-CMD", getNextSequenceNum(), offset, length);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<byte[]>("DATA-FLD");
@@ -739,49 +739,49 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void WriteEeprom(uint offset, uint length, byte[] data)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "WRITE-EEPROM-CMD", nextSequenceNum++, offset, length, data);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "WRITE-EEPROM-CMD", getNextSequenceNum(), offset, length, data);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void MaxQTest()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "MAXQ-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "MAXQ-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void ExtSocketTest()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EXTSOCKET-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EXTSOCKET-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void ExtFlashTest()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EXTFLASHTEST-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EXTFLASHTEST-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void MDBTest()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "MDBTEST-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "MDBTEST-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void SetTime(uint timestamp)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-SET-CMD", nextSequenceNum++, timestamp);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-SET-CMD", getNextSequenceNum(), timestamp);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public uint GetTime()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-GET-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TIME-GET-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			return resFrame.GetBodyField<uint>("TIMESTAMP-FLD");
@@ -789,7 +789,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void EnableSingleTestTxn(uint hid)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "TST_SINGLE_TXN-CMD", nextSequenceNum++, hid);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "TST_SINGLE_TXN-CMD", getNextSequenceNum(), hid);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -809,7 +809,7 @@ namespace Zalmetix.RTP.Native.Impl
 				try
 				{
 					// data header read
-					RtpFrame frame = new RtpFrame(msgFormatLoader, "EVADTS-DATA-GET-CMD", nextSequenceNum++, dexheader);
+					RtpFrame frame = new RtpFrame(msgFormatLoader, "EVADTS-DATA-GET-CMD", getNextSequenceNum(), dexheader);
 					// Uses the fixed default rather than SyncTimeout, so changing SyncTimeout does
 					// not affect DEX reads.
 					RtpFrame resFrame = sendFrame(frame, DEFAULT_SYNC_TIMEOUT);
@@ -835,7 +835,7 @@ namespace Zalmetix.RTP.Native.Impl
 			while(bytes.Length != 0)
 			{
 				// data read
-				RtpFrame frame2 = new RtpFrame(msgFormatLoader, "EVADTS-DATA-GET-CMD", nextSequenceNum++, "");
+				RtpFrame frame2 = new RtpFrame(msgFormatLoader, "EVADTS-DATA-GET-CMD", getNextSequenceNum(), "");
 				RtpFrame resFrame2 = sendFrame(frame2, DEFAULT_SYNC_TIMEOUT);
 				checkResultMsg(resFrame2);
 				
@@ -848,14 +848,14 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void CleanFlashLog()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-CLEAR-LOG-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-CLEAR-LOG-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);			
 		}
 		
 		public String GetFlashLog(int offset, int length)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-GET-LOG-CMD", nextSequenceNum++, offset, length);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-GET-LOG-CMD", getNextSequenceNum(), offset, length);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -864,7 +864,7 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public String GetFlashConfigLog()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-GET-LOGCFG-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-GET-LOGCFG-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -873,21 +873,21 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void SetFlashConfigLog(String xml)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-SET-LOGCFG-CMD", nextSequenceNum++, xml);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FLASH-SET-LOGCFG-CMD", getNextSequenceNum(), xml);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public void SetTlvData(uint type, byte[] data)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET_TLV-CMD", nextSequenceNum++, type, data);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "SET_TLV-CMD", getNextSequenceNum(), type, data);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
 		
 		public byte[] GetTlvData(uint type)
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "GET_TLV-CMD", nextSequenceNum++, type);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "GET_TLV-CMD", getNextSequenceNum(), type);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -896,7 +896,7 @@ namespace Zalmetix.RTP.Native.Impl
 
 		public byte[] GetEventData()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EVENT-READ-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EVENT-READ-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 			
@@ -908,7 +908,7 @@ namespace Zalmetix.RTP.Native.Impl
 			byte discardType = 0;
 			if (format) 
 				discardType = 1;
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "EVENT-DISCARD-CMD", nextSequenceNum++, discardType);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "EVENT-DISCARD-CMD", getNextSequenceNum(), discardType);
 			RtpFrame resFrame = sendFrame(frame, SyncTimeout);
 			checkResultMsg(resFrame);
 		}
@@ -924,7 +924,7 @@ namespace Zalmetix.RTP.Native.Impl
 			SortedDictionary<string, uint> files = new SortedDictionary<string, uint>();
 			do 
 			{
-				RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-LIST-CMD", nextSequenceNum++, offset, directory);
+				RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-LIST-CMD", getNextSequenceNum(), offset, directory);
 				offset = 1;
 				RtpFrame resFrame = sendFrame(frame, 60000);
 				checkResultMsg(resFrame);
@@ -972,20 +972,22 @@ namespace Zalmetix.RTP.Native.Impl
 			uint Offset = 0;
 			uint chunkSize = 4000;
 			uint fileId = 0;
+			bool fileOpened = false;
 			byte result = 0;
 			MemoryStream stream = new MemoryStream() ;
 			try 
 			{
 				// The name is sent with an explicit zero terminator. The two zeros are length and
 				// mode for an open-for-read.
-				RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-OPEN-CMD", nextSequenceNum++, (uint)0, (uint)0, name + "\0");
+				RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-OPEN-CMD", getNextSequenceNum(), (uint)0, (uint)0, name + "\0");
 				RtpFrame resFrame = sendFrame(frame, 60000);
 				checkResultMsg(resFrame);
 
 				fileId = resFrame.GetBodyField<uint>("ID-FLD");
+				fileOpened = true;
 				do
 				{
-					frame = new RtpFrame(msgFormatLoader, "FS-READ-CMD", nextSequenceNum++, fileId, Offset, chunkSize);
+					frame = new RtpFrame(msgFormatLoader, "FS-READ-CMD", getNextSequenceNum(), fileId, Offset, chunkSize);
 					resFrame = sendFrame(frame, 60000);
 					checkResultMsg(resFrame);
 					buffer = resFrame.GetBodyField<byte[]>("DATA-FLD");
@@ -1002,9 +1004,12 @@ namespace Zalmetix.RTP.Native.Impl
 			}
 			finally
 			{
-				RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-CLOSE-CMD", nextSequenceNum++, fileId);
-				RtpFrame resFrame = sendFrame(frame, 60000);
-				checkResultMsg(resFrame);
+				if (fileOpened)
+				{
+					RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-CLOSE-CMD", getNextSequenceNum(), fileId);
+					RtpFrame resFrame = sendFrame(frame, 60000);
+					checkResultMsg(resFrame);
+				}
 			}						
 			stream.Position = 0;
 			return stream;
@@ -1028,7 +1033,7 @@ namespace Zalmetix.RTP.Native.Impl
 				{
 					
 
-					RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-OPEN-CMD", nextSequenceNum++, (uint)stream.Length, (uint)2, destination + "\0");
+					RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-OPEN-CMD", getNextSequenceNum(), (uint)stream.Length, (uint)2, destination + "\0");
 					RtpFrame resFrame = sendFrame(frame, 60000);
 					checkResultMsg(resFrame);
 
@@ -1049,12 +1054,12 @@ namespace Zalmetix.RTP.Native.Impl
 							data = lastChunkLengthCorrect;
 							lastBlock = true;
 						}
-						frame = new RtpFrame(msgFormatLoader, "FS-WRITE-CMD", nextSequenceNum++, fileId, chunkStart, data);
+						frame = new RtpFrame(msgFormatLoader, "FS-WRITE-CMD", getNextSequenceNum(), fileId, chunkStart, data);
 						resFrame = sendFrame(frame, 60000);
 						checkResultMsg(resFrame);
 					}
 
-					frame = new RtpFrame(msgFormatLoader, "FS-CLOSE-CMD", nextSequenceNum++, fileId);
+					frame = new RtpFrame(msgFormatLoader, "FS-CLOSE-CMD", getNextSequenceNum(), fileId);
 					resFrame = sendFrame(frame, 60000);
 					checkResultMsg(resFrame);
 				}
@@ -1068,14 +1073,14 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void FsDelete( string name )
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-DELETE-CMD", nextSequenceNum++, name);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-DELETE-CMD", getNextSequenceNum(), name);
 			RtpFrame resFrame = sendFrame(frame, 60000);
 			checkResultMsg(resFrame);
 		}
 
 		public void FsFormat()
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-FORMAT-CMD", nextSequenceNum++);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-FORMAT-CMD", getNextSequenceNum());
 			RtpFrame resFrame = sendFrame(frame, 60000);
 			checkResultMsg(resFrame);
 
@@ -1083,14 +1088,14 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		public void FsReload( byte index )
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-RELOAD-CMD", nextSequenceNum++, index);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "FS-RELOAD-CMD", getNextSequenceNum(), index);
 			RtpFrame resFrame = sendFrame(frame, 60000);
 			checkResultMsg(resFrame);
 		}
 
 		public void LoadTest( byte cmd, uint loop, uint delay, uint task, uint stack )
 		{
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "LOAD-TEST-CMD", nextSequenceNum++, cmd, loop, delay, task, stack);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "LOAD-TEST-CMD", getNextSequenceNum(), cmd, loop, delay, task, stack);
 			RtpFrame resFrame = sendFrame(frame, 60000);
 			checkResultMsg(resFrame);
 		}
@@ -1346,12 +1351,12 @@ namespace Zalmetix.RTP.Native.Impl
 		
 		/// <summary>
 		/// Registers the listener under the frame's sequence number before sending, so a fast reply
-		/// always finds it. The sequence number is a byte, so it wraps after 256 commands. TryAdd
-		/// fails silently if that number is still pending, and the new listener is then dropped.
+		/// always finds it. The sequence number is a byte, so it wraps after 256 commands; the new
+		/// listener then replaces one still pending under that number, e.g. after a timeout.
 		/// </summary>
 		private void sendFrame(RtpFrame cmdFrame, RtpCompletionListener completionDelegate)
 		{
-			delegateMap.TryAdd((int)cmdFrame.RtpHeader.SequenceNum, completionDelegate);
+			delegateMap[(int)cmdFrame.RtpHeader.SequenceNum] = completionDelegate;
 			handler.SendMessage(token, cmdFrame);
 		}
 		
@@ -1372,6 +1377,11 @@ namespace Zalmetix.RTP.Native.Impl
 			if(!waitEvent.Wait(millis))
 				throw new OperationTimeoutException("Timeout while waiting for response.");
 			return result;
+		}
+		
+		private byte getNextSequenceNum()
+		{
+			return (byte)Interlocked.Increment(ref nextSequenceNum);
 		}
 		
 		private String getMessageForRtpResult(byte code)

@@ -1,4 +1,3 @@
-using Zalmetix.RTP.Native;
 using System;
 namespace Zalmetix.RTP.Native
 {

@@ -1,4 +1,3 @@
-using Zalmetix.RTP.Native;
 namespace Zalmetix.RTP.Native
 {
   /// <summary>

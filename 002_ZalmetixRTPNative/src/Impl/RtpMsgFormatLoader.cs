@@ -1,9 +1,6 @@
 using System;
-using System.Net.Sockets;
 using System.Diagnostics;
-using System.Timers;
 
-using Zalmetix.RTP.Native;
 using Zalmetix.RTP.Native.Msg;
 using System.Collections.Generic;
 

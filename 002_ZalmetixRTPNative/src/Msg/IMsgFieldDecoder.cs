@@ -1,7 +1,6 @@
 using System.IO;
 namespace Zalmetix.RTP.Native.Msg
 {
-using System.IO;
 /// <summary>
 /// Reads and writes one field value on a binary stream. asString turns a decoded value into text.
 /// </summary>

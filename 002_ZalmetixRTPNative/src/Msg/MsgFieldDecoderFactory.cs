@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 namespace Zalmetix.RTP.Native.Msg
 {
-using System.IO;
 /// <summary>
 /// Creates the field codecs. Each getter returns a new instance, and the instances hold no state.
 /// </summary>

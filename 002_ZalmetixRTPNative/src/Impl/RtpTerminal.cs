@@ -31,7 +31,6 @@ namespace Zalmetix.RTP.Native.Impl
 		private int nextSequenceNum = -1;
 		private string serialNumber;
 		private bool bFWcancel = false;
-		private bool bCFGcancel = false;
 		
 		public RtpTerminal(IMsgFormatLoader msgFormatLoader, ITerminalHandler handler, IConnectionToken token)
 		{
@@ -56,8 +55,7 @@ namespace Zalmetix.RTP.Native.Impl
 		/// </summary>
 		public void GetInitialSerialNumber()
 		{
-			byte cmd = 0;
-			RtpFrame frame = new RtpFrame(msgFormatLoader, "VERSION-CMD", getNextSequenceNum(), cmd);
+			RtpFrame frame = new RtpFrame(msgFormatLoader, "VERSION-CMD", getNextSequenceNum(), (byte)0);
 			
 			RtpCompletionListener listener = (t, rxFrame) => {
 				if(rxFrame.RtpHeader.Definition.Name.Equals("VERSION-MSG"))
@@ -216,9 +214,9 @@ namespace Zalmetix.RTP.Native.Impl
 			Buffer.BlockCopy(uid, 0, subUid, 0, uidLength);
 			uid = subUid;
 			
-			subUid = new byte[atsLength];
-			Buffer.BlockCopy(ats, 0, subUid, 0, atsLength);
-			ats = subUid;
+			byte[] subAts = new byte[atsLength];
+			Buffer.BlockCopy(ats, 0, subAts, 0, atsLength);
+			ats = subAts;
 			
 			return new NfcTypeACardInfo(NfcCardType.Iso14443A, sak, choosenUid, uid, ats);
 		}
@@ -462,7 +460,6 @@ namespace Zalmetix.RTP.Native.Impl
 		public void FirmwareCancel()
 		{
 			bFWcancel = true;
-			return;
 		}
 		
 		/// <summary>
@@ -482,7 +479,7 @@ namespace Zalmetix.RTP.Native.Impl
 			FileStream stream;
 			try
 			{
-				stream = new System.IO.FileStream( filename, FileMode.Open, FileAccess.Read );
+				stream = new FileStream( filename, FileMode.Open, FileAccess.Read );
 				filesize = stream.Length;
 			}
 			catch(Exception e)
@@ -552,7 +549,6 @@ namespace Zalmetix.RTP.Native.Impl
 				handler.fireFirmwareProgressEvent(this, "Canceled", 100);
 				throw new Exception("Firmware upload canceled");
 			}
-			return;
 		}
 		
 		/// <summary>
@@ -569,7 +565,7 @@ namespace Zalmetix.RTP.Native.Impl
 			FileStream stream;
 			try
 			{
-				stream = new System.IO.FileStream( filename, FileMode.Open, FileAccess.Read );
+				stream = new FileStream( filename, FileMode.Open, FileAccess.Read );
 				total_size = (uint)stream.Length;
 			}
 			catch(Exception e)
@@ -598,7 +594,7 @@ namespace Zalmetix.RTP.Native.Impl
 					
 					total_sent += (uint)length;
 					// Dividing 0/0 for an empty file gives NaN progress, not an exception.
-					handler.fireConfigProgressEvent(this, "Uploading", ((float)total_sent/(float)total_size) * 100f);
+					handler.fireConfigProgressEvent(this, "Uploading", ((float)total_sent/total_size) * 100f);
 				}		
 			}
 			catch(Exception e)
@@ -969,7 +965,7 @@ namespace Zalmetix.RTP.Native.Impl
 		public System.IO.Stream FsReadFile( string name )
 		{
 			byte[] buffer = null;
-			uint Offset = 0;
+			uint offset = 0;
 			uint chunkSize = 4000;
 			uint fileId = 0;
 			bool fileOpened = false;
@@ -987,14 +983,14 @@ namespace Zalmetix.RTP.Native.Impl
 				fileOpened = true;
 				do
 				{
-					frame = new RtpFrame(msgFormatLoader, "FS-READ-CMD", getNextSequenceNum(), fileId, Offset, chunkSize);
+					frame = new RtpFrame(msgFormatLoader, "FS-READ-CMD", getNextSequenceNum(), fileId, offset, chunkSize);
 					resFrame = sendFrame(frame, 60000);
 					checkResultMsg(resFrame);
 					buffer = resFrame.GetBodyField<byte[]>("DATA-FLD");
 					result = resFrame.GetBodyField<byte>("RESULT-FLD");
 
 					stream.Write(buffer, 0, buffer.Length);
-					Offset += chunkSize;
+					offset += chunkSize;
 				}
 				while( result == (byte)RtpResultCode.RTP_RESULT_CODE_SUCCESS_PARTIAL );
 			}
@@ -1136,7 +1132,7 @@ namespace Zalmetix.RTP.Native.Impl
 					{
 						NfcCardType type = getNfcCardTypeForOrdinalPN532(frame.GetBodyField<byte>("CARD-FLD"));
 						
-						handler.fireFieldEvent(this, FieldEventType.Activated, (NfcCardType)type, null);
+						handler.fireFieldEvent(this, FieldEventType.Activated, type, null);
 						return;
 					}
 					else
@@ -1201,7 +1197,7 @@ namespace Zalmetix.RTP.Native.Impl
 						Trace.WriteLine("Cannot parse card info from event structure. Terminal does not support this!.");
 					}
 
-					handler.fireFieldEvent(this, FieldEventType.Activated, (NfcCardType)type, info);
+					handler.fireFieldEvent(this, FieldEventType.Activated, type, info);
 					return;
 				}
 				
@@ -1344,7 +1340,7 @@ namespace Zalmetix.RTP.Native.Impl
 				// reply with the same sequence number is dropped. A reply with no pending request
 				// is discarded without notice.
 				RtpCompletionListener listener;
-				if(delegateMap.TryRemove((int)frame.RtpHeader.SequenceNum, out listener))
+				if(delegateMap.TryRemove(frame.RtpHeader.SequenceNum, out listener))
 					listener(this, frame);
 			}
 		}
@@ -1356,7 +1352,7 @@ namespace Zalmetix.RTP.Native.Impl
 		/// </summary>
 		private void sendFrame(RtpFrame cmdFrame, RtpCompletionListener completionDelegate)
 		{
-			delegateMap[(int)cmdFrame.RtpHeader.SequenceNum] = completionDelegate;
+			delegateMap[cmdFrame.RtpHeader.SequenceNum] = completionDelegate;
 			handler.SendMessage(token, cmdFrame);
 		}
 		
@@ -1555,9 +1551,9 @@ namespace Zalmetix.RTP.Native.Impl
 		/// <summary>
 		/// Both 0 and 22 report PaymentSuccess.
 		/// </summary>
-		private PaymentStatusType convertOrdinalToPayStatus(byte key)
+		private PaymentStatusType convertOrdinalToPayStatus(byte status)
 		{
-			switch(key)
+			switch(status)
 			{
 				case 0  : return PaymentStatusType.PaymentSuccess;
 				case 17 : return PaymentStatusType.ScanCard;
@@ -1575,7 +1571,7 @@ namespace Zalmetix.RTP.Native.Impl
 				case 25 : return PaymentStatusType.BalanceFailed;
 			}
 			
-			throw new OperationProtocolException("Invalid key id " + key);
+			throw new OperationProtocolException("Invalid key id " + status);
 		}
 	}
 }

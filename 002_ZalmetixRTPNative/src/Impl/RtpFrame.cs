@@ -208,7 +208,7 @@ namespace Zalmetix.RTP.Native.Impl
 
                     try
                     {
-                        var binaryReader = new BinaryReader(new MemoryStream(decryptedFrame, RtpFrameHeader.BaseSize, (int)rtpFrameHeader.Length));
+                        var binaryReader = new BinaryReader(new MemoryStream(decryptedFrame, RtpFrameHeader.BaseSize, rtpFrameHeader.Length));
 
                         foreach (MsgField field in rtpFrameHeader.Definition.Fields)
                         {
@@ -271,14 +271,14 @@ namespace Zalmetix.RTP.Native.Impl
                     throw new OperationProtocolException("No key in active key store with id " + keyID);
 
                 var encrypt = Aes.Create().CreateEncryptor(Keys[keyID], IV);
-                var encStream = encrypt.TransformFinalBlock(frameBuffer, offset + RtpFrameHeader.BaseSize, length - RtpFrameHeader.BaseSize);
+                var encBytes = encrypt.TransformFinalBlock(frameBuffer, offset + RtpFrameHeader.BaseSize, length - RtpFrameHeader.BaseSize);
 
 
-                retArr = new byte[RtpFrameHeader.BaseSize + encStream.Length];
+                retArr = new byte[RtpFrameHeader.BaseSize + encBytes.Length];
                 Buffer.BlockCopy(frameBuffer, offset, retArr, 0, RtpFrameHeader.BaseSize);
-                Buffer.BlockCopy(encStream, 0, retArr, RtpFrameHeader.BaseSize, encStream.Length);
-                retArr[MSG_LENGTH_FIELD_IDX + 0] = (byte)(encStream.Length & 0xff);
-                retArr[MSG_LENGTH_FIELD_IDX + 1] = (byte)(encStream.Length >> 8 & 0xff);
+                Buffer.BlockCopy(encBytes, 0, retArr, RtpFrameHeader.BaseSize, encBytes.Length);
+                retArr[MSG_LENGTH_FIELD_IDX + 0] = (byte)(encBytes.Length & 0xff);
+                retArr[MSG_LENGTH_FIELD_IDX + 1] = (byte)(encBytes.Length >> 8 & 0xff);
             }
             else
             {
@@ -302,16 +302,16 @@ namespace Zalmetix.RTP.Native.Impl
                 if (keyID >= Keys.Length)
                     throw new OperationProtocolException("No key in active key store with id " + keyID);
 
-                var decStream = new byte[length];
+                var decBytes = new byte[length];
                 var bw = 0;
                 using (var aes = Aes.Create())
-                using (var encrypt = aes.CreateDecryptor(Keys[keyID], IV))
-                using (var csStream = new CryptoStream(new MemoryStream(frameBuffer, offset + RtpFrameHeader.BaseSize, length - RtpFrameHeader.BaseSize), encrypt, CryptoStreamMode.Read))
-                    for (int n; (n = csStream.Read(decStream, bw, length - bw)) > 0; )
+                using (var decrypt = aes.CreateDecryptor(Keys[keyID], IV))
+                using (var csStream = new CryptoStream(new MemoryStream(frameBuffer, offset + RtpFrameHeader.BaseSize, length - RtpFrameHeader.BaseSize), decrypt, CryptoStreamMode.Read))
+                    for (int n; (n = csStream.Read(decBytes, bw, length - bw)) > 0; )
                         bw += n;
                 retArr = new byte[RtpFrameHeader.BaseSize + bw];
                 Buffer.BlockCopy(frameBuffer, offset, retArr, 0, RtpFrameHeader.BaseSize);
-                Buffer.BlockCopy(decStream, 0, retArr, RtpFrameHeader.BaseSize, bw);
+                Buffer.BlockCopy(decBytes, 0, retArr, RtpFrameHeader.BaseSize, bw);
                 retArr[MSG_LENGTH_FIELD_IDX + 0] = (byte)(bw & 0xff);
                 retArr[MSG_LENGTH_FIELD_IDX + 1] = (byte)(bw >> 8 & 0xff);
             }
@@ -339,9 +339,9 @@ namespace Zalmetix.RTP.Native.Impl
             writer.Write(sequenceNum);
             var msgFlags = msgFormat.KeyID;
             if (msgFormat.Type == MsgType.TABLE)
-                msgFlags |= (byte)0x80;
+                msgFlags |= 0x80;
             if (msgFormat.Type == MsgType.EVENT)
-                msgFlags |= (byte)0x40;
+                msgFlags |= 0x40;
 
             writer.Write(msgFlags);
             writer.Write((byte)0);

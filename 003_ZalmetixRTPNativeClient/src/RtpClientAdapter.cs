@@ -7,7 +7,7 @@ using System.Threading;
 namespace Zalmetix.RTP.Native.Client
 {
     /// <summary>
-    /// Per-connection receive state passed as the async state, since the callbacks are static.
+    /// Per-connection receive state passed as the async state, since the receive callback is static.
     /// </summary>
     public class StateObject
     {
@@ -36,7 +36,6 @@ namespace Zalmetix.RTP.Native.Client
 
         private IConnectionHandler genericHandler = null;
         private Socket clientSocket = null;
-        private IPEndPoint clientEndPoint=null;
         private IConnectionToken clientToken = null;
         private StateObject state = null;
 
@@ -141,7 +140,7 @@ namespace Zalmetix.RTP.Native.Client
             }
             catch (Exception e)
             {
-                System.Diagnostics.Trace.WriteLine(e.ToString());
+                Trace.WriteLine(e.ToString());
             }
         }
 
@@ -153,7 +152,7 @@ namespace Zalmetix.RTP.Native.Client
             }
             catch (Exception e)
             {
-                System.Diagnostics.Trace.WriteLine(e.ToString());
+                Trace.WriteLine(e.ToString());
                 throw;
             }
         }
@@ -187,7 +186,7 @@ namespace Zalmetix.RTP.Native.Client
 
                 // Re-arming only after the handler returns keeps callbacks for one connection
                 // sequential and in stream order.
-                client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), state);
+                client.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
             }
             catch (Exception ex)
             {
@@ -200,7 +199,7 @@ namespace Zalmetix.RTP.Native.Client
                     client.Disconnect(false);
                     client.Close();
                     state.handler.ConnectionClosed(state.token);
-                    System.Diagnostics.Trace.WriteLine(ex.ToString());
+                    Trace.WriteLine(ex.ToString());
 
                 }
                 catch (Exception)

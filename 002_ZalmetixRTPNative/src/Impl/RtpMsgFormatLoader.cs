@@ -34,9 +34,7 @@ public class RtpMsgFormatLoader : IMsgFormatLoader
   /// </summary>
   public RtpMsgFormatLoader()
   {
-    // Must exist before the first indexMsgDefinition call below, which writes into it.
     msgIDToMsg = new Dictionary<string, MsgDefinition>();
-    // Must also exist before any registration, because every definition is added to both maps.
     msgNameToMsg = new Dictionary<string, MsgDefinition>();
 
     // Add internal result message (used for all except specific OUTGOING messages)
@@ -2556,12 +2554,8 @@ public class RtpMsgFormatLoader : IMsgFormatLoader
     // A missing entry is reported as null rather than an exception, so callers must check for null
     // before using the result.
     try {
-      // The key is built the same way as at registration, so a lookup matches only if identifier,
-      // command id and kind are all equal. A MsgType outside the three handled values throws
-      // ArgumentException from getKeyMessageKey, and that exception is not caught here.
       return msgIDToMsg[getKeyMessageKey(aid, commandId, type)];
     } catch(KeyNotFoundException )  {
-      // The catch covers only an unknown key. Other exceptions still propagate to the caller.
       return null;
     }
   }
@@ -2575,10 +2569,8 @@ public class RtpMsgFormatLoader : IMsgFormatLoader
     // The name must not be null. The Dictionary indexer throws ArgumentNullException for a null
     // key, and that exception is not caught here.
     try {
-      // Exact, case-sensitive match on the registered name.
       return msgNameToMsg[msgName];
     } catch(KeyNotFoundException )  {
-      // An unknown name gives null, the same convention as the id lookup.
       return null;
     }
   }
@@ -2590,11 +2582,7 @@ public class RtpMsgFormatLoader : IMsgFormatLoader
   /// </summary>
   private string getKeyMessageKey(ushort aid, byte commandId, MsgType type)
   {
-    // Both numbers are written in plain decimal digits. ushort and byte produce no sign or group
-    // separators, so the key text is stable.
     string result = aid + ":" +  commandId + ":";
-    // Each kind maps to its own letter. This is what lets a command, its reply and its event share
-    // one command id in the same map.
     switch(type)
     {
       case MsgType.COMMAND:
@@ -2622,14 +2610,8 @@ public class RtpMsgFormatLoader : IMsgFormatLoader
   /// </summary>
   private void indexMsgDefinition(MsgDefinition def)
   {
-    // Writes one trace line per definition at startup. This only produces output when TRACE is
-    // defined and a listener is attached.
     Trace.WriteLine("Indexing " + def.AID + ":" + def.CommandID);
-    // Throws ArgumentException if another definition already has the same identifier, command id
-    // and kind.
     msgIDToMsg.Add(getKeyMessageKey(def.AID, def.CommandID, def.Type), def);
-    // Throws ArgumentException if the name is already registered, even when the identifier triple
-    // is new.
     msgNameToMsg.Add(def.Name, def);
   }
 }
